@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
-using KBiCarprBD;
 
 namespace KBiCarprBD.Tests
 {
@@ -59,13 +58,13 @@ namespace KBiCarprBD.Tests
             return false;
         }
 
-        public KBiCarpr Connect(string user = "ana", string password = "secreto")
+        public KBiCarpr Connect()
         {
             var kbi = new KBiCarpr();
             kbi.Set_Appserver("127.0.0.1", Port);
             object dataOut;
             string error;
-            kbi.ProgramLogin(new object[] { user, password }, out dataOut, out error);
+            kbi.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out error);
             return kbi;
         }
 

@@ -152,10 +152,10 @@ namespace AppServer
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             string answer = Answer("EjecutarSQL", (object)pDataIN);
-            pDataOUT = new object[0];
-            pStError = "EjecutarSQL: the SQL statement is empty";
             if (Item(pDataIN, 0) == "")
             {
+                pDataOUT = new object[0];
+                pStError = "EjecutarSQL: the SQL statement is empty";
                 return 1;
             }
             pDataOUT = Echo(pDataIN, answer);
