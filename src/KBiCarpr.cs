@@ -327,9 +327,8 @@ ref Object Params, ref Object OwnerData)
 
             Set_Appserver(g_valueA, g_valueB);
 
-            // A return of 1 is the only case treated as a failed login here. A communication error
-            // or timeout inside ProgramLogin returns 0, so execution goes on to the retry with the
-            // new channel.
+            // A return of 1 is treated as a failed login here. A communication error or timeout
+            // inside ProgramLogin also returns 1, so no retry runs without a session.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) 
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -343,10 +342,15 @@ ref Object Params, ref Object OwnerData)
             g_valueA = valueA;
             g_valueB = valueB;
 
-            // Each call replaces com with a new channel built from the two values. These values
-            // are also kept so that reconnects reuse the same endpoint.
+            // Each call replaces com with a new channel built from the two values, and aborts the
+            // previous channel so that its connection is released. These values are also kept so
+            // that reconnects reuse the same endpoint.
             var wrapper = new KactusDiscovery.ServiceWrapper<KBiCarprBD.ServiceReference.IKBiCarprWCF>(valueA, valueB);
 
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
             com = wrapper.Channel;
         }
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
@@ -371,13 +375,13 @@ ref Object Params, ref Object OwnerData)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             } 
             catch (System.TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             } 
             catch (System.Exception ex)
             {
