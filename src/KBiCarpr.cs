@@ -72,27 +72,25 @@ namespace KBiCarprBD
                // the retried call leaves this catch as it is and is not converted here.
                InicializaServer();
 
-                object r1;
-                r1 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (r1 == null)
+                r = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (r == null)
                 {
-                    r1 = System.DBNull.Value;
+                    r = System.DBNull.Value;
                 }
 
-                return r1;
+                return r;
             }
             catch (System.TimeoutException ex)
             {
                InicializaServer();
 
-                object r2;
-                r2 = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (r2 == null)
+                r = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (r == null)
                 {
-                    r2 = System.DBNull.Value;
+                    r = System.DBNull.Value;
                 }
 
-                return r2;
+                return r;
             }
             catch (System.Exception ex)
             {
@@ -509,8 +507,7 @@ ref Object Params, ref Object OwnerData)
             try
             {
                 object[] parametro = (object[])pDataIN;
-                int iReturn = com.GenerarRMT( parametro);
-                return iReturn;
+                return com.GenerarRMT( parametro);
             }
             catch (System.ServiceModel.FaultException ex)
             {
