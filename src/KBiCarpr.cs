@@ -118,7 +118,7 @@ ref Object Params, ref Object OwnerData)
             // Only an object[] is passed through unchanged. Any other single value, such as a
             // string or a number, is wrapped in a one-element array because the contract takes
             // object[].
-            if (Params is object[] && !Params.Equals(System.DBNull.Value))
+            if (Params is object[])
             {
                 param = (object[])Params;
             }
