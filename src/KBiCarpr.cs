@@ -163,24 +163,24 @@ ref Object Params, ref Object OwnerData)
         }
         public Object AS_DataRequest(string ProviderName, Object Data)
         {
-            object[] stData;
+            object[] arrData;
 
             // The cast is outside the try, so a non-DBNull value that is not an object[] throws
             // InvalidCastException directly and is not turned into a COMException.
             if (!(Data is System.DBNull))
             {
-                stData = (object[])Data;
+                arrData = (object[])Data;
             } 
             else
             {
-                stData = new object[1];
-                stData[0] = "";
+                arrData = new object[1];
+                arrData[0] = "";
             }
 
 
             try
             {
-                return com.AS_DataRequest(ProviderName, stData);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -189,7 +189,7 @@ ref Object Params, ref Object OwnerData)
             catch (System.ServiceModel.CommunicationException ex)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, stData);
+                return com.AS_DataRequest(ProviderName, arrData);
             }
             catch (System.TimeoutException ex)
             {
