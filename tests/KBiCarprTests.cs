@@ -4,7 +4,7 @@ using Xunit;
 
 namespace KBiCarprBD.Tests
 {
-    public class KBiCarprTests : IClassFixture<AppServerProcess>, IDisposable
+    public class KBiCarprTests : IDisposable
     {
         private const string Session = " user=ana company=";
         private readonly AppServerProcess server;
@@ -12,15 +12,18 @@ namespace KBiCarprBD.Tests
         private object dataOut;
         private string error;
 
-        public KBiCarprTests(AppServerProcess server)
+        // A server a test: Mono's net.tcp listener can drop a connection that arrives while it is
+        // closing an earlier session, which leaves that client waiting.
+        public KBiCarprTests()
         {
-            this.server = server;
+            server = new AppServerProcess();
             kbi = server.Connect();
         }
 
         public void Dispose()
         {
             kbi.Dispose();
+            server.Dispose();
         }
 
         [Fact]
